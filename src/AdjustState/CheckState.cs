@@ -1,0 +1,82 @@
+using System;
+
+namespace BRIVETEC.AdjustState
+{
+  /// <summary>
+  /// Checking step after adjustment; it moves on only when the check and every channel result pass.
+  /// </summary>
+  class CheckState : BaseAdjustState
+  {
+    public static Func<bool> CheckCallback { private get; set; }
+    public static Func<bool> CheckAllChannelResultCallback { private get; set; }
+
+    public CheckState()
+    {
+      IsDetailLogFileOutputEnable = true;
+    }
+
+    public override void Exec()
+    {
+      try
+      {
+        if (CalcResult == StateResult.NotStarted)
+        {
+          CalcResult = StateResult.Calculating;
+          if (CheckCallback())
+          {
+            // The per-channel result is asked for only after the check itself has run without
+            // error.
+            if (CheckAllChannelResultCallback())
+              CalcResult = StateResult.Completed;
+            else
+              CalcResult = StateResult.ErrorOccured;
+          }
+          else
+          {
+            CalcResult = StateResult.ErrorOccured;
+          }
+        }
+      }
+      catch (OperationCanceledException)
+      {
+        CalcResult = StateResult.Canceled;
+        SetSystemStateCallback(ApplicationState.Stopping);
+      }
+    }
+
+    public override IAdjustState Transmit()
+    {
+      IAdjustState nextState;
+      switch (CalcResult)
+      {
+        case StateResult.Completed:
+          nextState = new ClearState();
+          break;
+        case StateResult.Error:
+        case StateResult.ErrorOccured:
+          nextState = this;
+          break;
+        default:
+          throw new InvalidOperationException();
+      }
+      return nextState;
+    }
+
+    public override void FinalizeExec()
+    {
+      // Partial results are written even on failure, so the operator still gets a file.
+      AsyncShowLogsCallback(NoticeLevel.Info, new ShowMessages("Saving data in a file.", "調整が完了しなかったため、調整結果の途中経過をファイル出力します"));
+      if (!OutputFileCallback())
+        AsyncShowLogsCallback(NoticeLevel.Error, new ShowMessages("Failed to save log file.", "結果ファイルの出力に失敗しました"));
+      if (CalcResult == StateResult.Canceled)
+      {
+        AsyncShowLogsCallback(NoticeLevel.DialogNG, new ShowMessages(FailedText, "調整途中で中断されたため、調整は正常に完了していません"));
+      }
+      else
+      {
+        AsyncShowLogsCallback(NoticeLevel.DialogNG, new ShowMessages(FailedText, "チェック途中でエラー発生、あるいはチェック結果にNGがあるため調整が完了していません"));
+      }
+      IsDetailLogFileOutputEnable = false;
+    }
+  }
+}
