@@ -131,6 +131,14 @@ namespace BRIVETEC
         /// 調整終了後に直前ログをダイアログ通知するログレベルを表します
         /// </summary>
         DialogOK,
+        /// <summary>
+        /// 詳細ログにのみ書き込む備考のログレベルを表します
+        /// </summary>
+        RemarkLog,
+        /// <summary>
+        /// 詳細ログに書き込む警告のログレベルを表します
+        /// </summary>
+        Warning,
     }
 
     // パラメータ出力のタイミングを決定する列挙型です

@@ -1,4 +1,5 @@
 using System;
+using CRC_Calculator = BRIVETEC.Command.CRC_Calculator;
 
 namespace BRIVETEC
 {

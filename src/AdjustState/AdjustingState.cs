@@ -49,7 +49,7 @@ namespace BRIVETEC.AdjustState
           nextState = new WriteState();
           break;
 
-        case StateResult.Error:
+        case StateResult.Canceled:
         case StateResult.ErrorOccured:
           nextState = this;
           break;

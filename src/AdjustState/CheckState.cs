@@ -52,7 +52,7 @@ namespace BRIVETEC.AdjustState
         case StateResult.Completed:
           nextState = new ClearState();
           break;
-        case StateResult.Error:
+        case StateResult.Canceled:
         case StateResult.ErrorOccured:
           nextState = this;
           break;

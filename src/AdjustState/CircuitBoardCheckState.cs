@@ -65,7 +65,7 @@ namespace BRIVETEC.AdjustState
             nextState = new NewAdjustingState();
           }
           break;
-        case StateResult.Error:
+        case StateResult.Canceled:
         case StateResult.ErrorOccured:
           nextState = this;
           break;

@@ -43,7 +43,7 @@ namespace BRIVETEC.AdjustState
           nextState = new FinalizeState();
           break;
 
-        case StateResult.Error:
+        case StateResult.Canceled:
         case StateResult.ErrorOccured:
           // On failure the state stays current, so the caller is expected to stop and call
           // FinalizeExec.

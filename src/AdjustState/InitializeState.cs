@@ -65,7 +65,7 @@ namespace BRIVETEC.AdjustState
           break;
         case StateResult.FileCreateTestError:
         case StateResult.MasterSlaveSettingCheckError:
-        case StateResult.Error:
+        case StateResult.Canceled:
         case StateResult.ErrorOccured:
           nextState = this;
           break;

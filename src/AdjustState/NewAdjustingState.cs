@@ -47,7 +47,7 @@ namespace BRIVETEC.AdjustState
           nextState = new WriteState();
           break;
 
-        case StateResult.Error:
+        case StateResult.Canceled:
         case StateResult.ErrorOccured:
           nextState = this;
           break;

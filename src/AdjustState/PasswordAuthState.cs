@@ -52,7 +52,7 @@ namespace BRIVETEC.AdjustState
           nextState = new PrepareState();
           break;
 
-        // Canceled is listed here, unlike the other states, so a cancelled run stays here instead
+        // Canceled is listed here, as in the other states, so a cancelled run stays here instead
         // of throwing.
         case StateResult.Canceled:
         case StateResult.ErrorOccured:

@@ -1,5 +1,4 @@
 using System;
-using BRIVETEC.Utility;
 using BRIVETEC.Files;
 
 namespace BRIVETEC.AdjustState
@@ -21,9 +20,9 @@ namespace BRIVETEC.AdjustState
         {
             try
             {
-                // The callback runs only on the first Exec while the result is Default, so later
+                // The callback runs only on the first Exec while the result is NotStarted, so later
                 // calls in the Calculating state or any final state do nothing.
-                if (CalcResult == StateResult.Default)
+                if (CalcResult == StateResult.NotStarted)
                 {
                     CalcResult = StateResult.Calculating;
 
@@ -85,11 +84,11 @@ namespace BRIVETEC.AdjustState
                 case StateResult.Canceled:
                 case StateResult.ErrorOccured:
                     // Returning this keeps the machine in this state, so Exec will not run the
-                    // callback again until CalcResult is reset to Default.
+                    // callback again until CalcResult is reset to NotStarted.
                     return this;
             }
 
-            // Reached for Default or Calculating, which would mean Transmit was called before Exec
+            // Reached for NotStarted or Calculating, which would mean Transmit was called before Exec
             // finished.
             throw new InvalidOperationException();
         }

@@ -1,5 +1,4 @@
 using System.Globalization;
-using Extensions;
 
 namespace BRIVETEC.Command
 {
