@@ -72,7 +72,7 @@ namespace BRIVETEC
             this.tbPassword.Name = "tbPassword";
             this.tbPassword.Size = new System.Drawing.Size(180, 19);
             this.tbPassword.TabIndex = 0;
-            this.tbPassword.UseSystemPasswordChar = true;
+            this.tbPassword.PasswordChar = '*';
             // 
             // lbMessage
             // 
