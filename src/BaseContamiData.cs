@@ -91,11 +91,7 @@ namespace BRIVETEC
         public AverageValue CalculateContamiAverage(int daValue, int count)
         {
             Dictionary<int, AverageValue> values = CalculateAverage(daValue, count, MyChannel - 1, 1);
-            if (values == null || !values.ContainsKey(MyChannel - 1))
-            {
-                return new AverageValue() { Average = Config.IllegalValue, Min = Config.IllegalValue, Max = Config.IllegalValue, DaValue = daValue };
-            }
-            return values[MyChannel - 1];
+            return values == null ? IllegalAverage(daValue) : values[MyChannel - 1];
         }
 
         /// <summary>
@@ -126,7 +122,7 @@ namespace BRIVETEC
             int[] max = new int[channelCount];
             bool isSucceed = count > 0;
 
-            for (int n = 0; n < count && isSucceed; n++)
+            for (int n = 0; n < count; n++)
             {
                 if (IsTerminated)
                 {
@@ -157,9 +153,17 @@ namespace BRIVETEC
             {
                 result[firstIndex + i] = isSucceed
                     ? new AverageValue() { Average = (int)(sum[i] / count), Min = min[i], Max = max[i], DaValue = daValue }
-                    : new AverageValue() { Average = Config.IllegalValue, Min = Config.IllegalValue, Max = Config.IllegalValue, DaValue = daValue };
+                    : IllegalAverage(daValue);
             }
             return result;
+        }
+
+        /// <summary>
+        /// 測定失敗を表す平均値（全て不正値）
+        /// </summary>
+        private static AverageValue IllegalAverage(int daValue)
+        {
+            return new AverageValue() { Average = Config.IllegalValue, Min = Config.IllegalValue, Max = Config.IllegalValue, DaValue = daValue };
         }
 
         /// <summary>
