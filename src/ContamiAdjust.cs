@@ -301,7 +301,7 @@ namespace BRIVETEC
 
                 Dictionary<int, AverageValue> values = CalculateALLCHContamiAverage(daValue, Config.ContamiCheckAverageCount);
                 // 平均値が取得できなかった場合は、他の中断時と同様に何もせず返す
-                if (IsTerminated || values == null)
+                if (IsTerminated || values == null || values[0].Average == Config.IllegalValue)
                 {
                     return;
                 }
@@ -318,10 +318,12 @@ namespace BRIVETEC
                           && IsSatisfiedCondition(values[i].Average))
                     {
                         selectValues = values;
-                        if (daStep == 1)
+                        if (daStep == 1 && preAVG.ContainsKey(i))
                         {
                             // When stepping upward, the reading from the previous DA value is
-                            // recorded, the last one before the crossing.
+                            // recorded, the last one before the crossing. A channel that meets
+                            // the condition at the start value has no previous reading and keeps
+                            // the current one.
                             selectValues = preAVG;
                         }
 

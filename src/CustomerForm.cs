@@ -286,8 +286,10 @@ namespace BRIVETEC
             // Defaults to a not-entered result, which is what comes back if the dialog closes
             // without calling the callback.
             this.userInputPassword = new PasswordInput(false, "");
-            var p = new PasswordForm();
-            p.ShowDialog();
+            using (var p = new PasswordForm())
+            {
+                p.ShowDialog();
+            }
             return this.userInputPassword;
         }
 
@@ -316,8 +318,10 @@ namespace BRIVETEC
                     errMessages = "";
                     break;
             }
-            var p = new PasswordForm(errMessages);
-            p.ShowDialog();
+            using (var p = new PasswordForm(errMessages))
+            {
+                p.ShowDialog();
+            }
             return this.userInputPassword;
         }
 

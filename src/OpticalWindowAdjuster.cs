@@ -741,10 +741,11 @@ namespace BRIVETEC
                 resultValue.Low.final[i] = lowAdjust[i].CalcResult.daValue;
                 // In this path the Low value passed in already carries its offset, and it is
                 // compared against the raw pre-adjust values read from the sensor, offsets
-                // included.
+                // included. The result carries the High offset, which is taken off here because
+                // High.final is stored without it, as the write adds it.
                 resultValue.High.final[i] = CalcHighNewValue(resultValue.Low.final[i] + Config.LowDAValueOffset[i],
                                                              resultValue.Low.preAdjust[i],
-                                                             resultValue.High.preAdjust[i]);
+                                                             resultValue.High.preAdjust[i]) - Config.HighDAValueOffset[i];
 
 
 
@@ -1214,6 +1215,7 @@ namespace BRIVETEC
             if (modelNumberExecutionResult.ParameterValue != (Config.ContamiCheckParamsResetValue.ToString(Command.CommandConfig.ContamiChannelSetParamLength)))
             {
                 OutputLogs(NoticeLevel.Error, new ShowMessages("Failed to verify sensor parameter.", "Reserved3パラメータが正常にリセットされませんでした"));
+                return false;
             }
 
 

@@ -99,10 +99,8 @@ namespace BRIVETEC.Command
                     CommunicationStatus = CommunicationStatus.ProtocolError;
                 }
             }
-            else
-            {
-                CommunicationStatus = CommunicationStatus.StatusError;
-            }
+            // Otherwise IsCorrectLength or IsStatusOK has already set NoReply, LengthError or
+            // StatusError.
 
             // The wait happens after every outcome, including errors.
             if (NeedToWaitInterval)

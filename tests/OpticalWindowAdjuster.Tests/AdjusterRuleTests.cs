@@ -72,6 +72,45 @@ namespace OpticalWindowAdjuster.Tests
         }
 
         [Fact]
+        public void No1AdjustmentWritesHighInTheProportionOfTheTableAsRead()
+        {
+            SelectConfig config = Config.SelectedConfig;
+            int[] highOffset = Config.HighDAValueOffset;
+            Config.SelectedConfig = SelectConfig.no1Config;
+            Config.HighDAValueOffset = Enumerable.Repeat(240, Config.MaxContamiChannel).ToArray();
+            try
+            {
+                var values = new ContamiValues(Config.MaxContamiChannel);
+                values.Low.preAdjust = Enumerable.Repeat(105, Config.MaxContamiChannel).ToArray();
+                values.High.preAdjust = Enumerable.Repeat(1500, Config.MaxContamiChannel).ToArray();
+                typeof(BRIVETEC.OpticalWindowAdjuster).GetField("resultValue", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(adjuster, values);
+                typeof(BRIVETEC.OpticalWindowAdjuster).GetField("lowAdjust", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(adjuster, Enumerable.Range(1, Config.MaxContamiChannel).Select(ch => new ContamiAdjust(DASelectType.Low, ch)).ToArray());
+
+                Assert.True((bool)Call("AdjustMain"));
+                Assert.True((bool)Call("WriteContamiTable"));
+
+                // Every channel reads below the target at once, so fine tuning ends at 710: Low 710 - 500 = 210, twice 105.
+                Assert.Equal(FakeSender.TableOf(Enumerable.Repeat(210, 8).ToArray(), Enumerable.Repeat(3000, 8).ToArray()), sender.Sent.Last(s => s.Substring(5, 4) == "CW10").Substring(9, 4096));
+            }
+            finally
+            {
+                Config.SelectedConfig = config;
+                Config.HighDAValueOffset = highOffset;
+            }
+        }
+
+        [Fact]
+        public void VerificationFailsOnAReserved3ValueThatWasNotReset()
+        {
+            sender.Reply = request => FakeSender.Text("#CR", request.Substring(3, request.Length - 8) + "=" +
+                (request.StartsWith("#CRreserved_3") ? "00001" : request.StartsWith("#CRdeveloper_mode") ? "000" : "00000"));
+
+            Assert.False((bool)Call("VerifyParameters"));
+            Assert.True(form.Logged(NoticeLevel.Error, "Failed to verify sensor parameter."));
+        }
+
+        [Fact]
         public void RangeChecksStopTheRunWithTheirMessages()
         {
             SetFinalValues(With(Low, 3, 400), High);

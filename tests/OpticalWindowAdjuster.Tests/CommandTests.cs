@@ -48,7 +48,10 @@ namespace OpticalWindowAdjuster.Tests
             sender.Reply = _ => FakeSender.Text("#PD", status: "01");
             Assert.Equal(CommunicationStatus.StatusError, SharpPD.Send().CommunicationStatus);
 
+            sender.Reply = _ => "#PD";
+            Assert.Equal(CommunicationStatus.LengthError, SharpPD.Send().CommunicationStatus);
             sender.Reply = _ => "";
+            Assert.Equal(CommunicationStatus.NoReply, SharpPD.Send().CommunicationStatus);
             sender.IsConnected = false;
             Assert.Equal(CommunicationStatus.DisconnectError, SharpPE.Send().CommunicationStatus);
         }

@@ -49,6 +49,10 @@ namespace OpticalWindowAdjuster.Tests
             check.StartCalculation();
 
             Assert.True(check.IsErrorOccured);
+
+            var adjust = new ContamiAdjust(DASelectType.Low, 0);
+            adjust.StartCalculation();
+            Assert.Empty(adjust.NewClacResult);
         }
 
         [Fact]
@@ -61,6 +65,27 @@ namespace OpticalWindowAdjuster.Tests
 
             Assert.False(adjust.IsErrorOccured);
             Assert.Equal(new[] { 700, 690, 680, 670, 660, 650, 640, 630 }, adjust.NewClacResult.OrderBy(r => r.channel).Select(r => r.daValue));
+        }
+
+        [Fact]
+        public void UpwardSweepRecordsThePreviousReadingOrTheStartReadingWhenThereIsNone()
+        {
+            int start = Config.LowStartValue;
+            Config.LowStartValue = Config.AdjustTargetValue - 20;
+            try
+            {
+                sender.Readings = da => Readings(Config.AdjustTargetValue + 1, 3, da >= Config.AdjustTargetValue ? Config.AdjustTargetValue + 1 : 0);
+                var adjust = new ContamiAdjust(DASelectType.Low, 0);
+
+                adjust.StartCalculation();
+
+                Assert.False(adjust.IsErrorOccured);
+                Assert.Equal(new[] { 450, 450, 450, 460, 450, 450, 450, 450 }, adjust.NewClacResult.OrderBy(r => r.channel).Select(r => r.daValue));
+            }
+            finally
+            {
+                Config.LowStartValue = start;
+            }
         }
 
         [Fact]
