@@ -26,12 +26,17 @@ namespace OpticalWindowAdjuster.Tests
             return typeof(BRIVETEC.OpticalWindowAdjuster).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(adjuster, args);
         }
 
+        private void SetField(string field, object value)
+        {
+            typeof(BRIVETEC.OpticalWindowAdjuster).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(adjuster, value);
+        }
+
         private void SetFinalValues(int[] low, int[] high)
         {
             var values = new ContamiValues(Config.MaxContamiChannel);
             low.CopyTo(values.Low.final, 0);
             high.CopyTo(values.High.final, 0);
-            typeof(BRIVETEC.OpticalWindowAdjuster).GetField("resultValue", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(adjuster, values);
+            SetField("resultValue", values);
         }
 
         private static int[] With(int[] values, int index, int value)
@@ -83,9 +88,8 @@ namespace OpticalWindowAdjuster.Tests
                 var values = new ContamiValues(Config.MaxContamiChannel);
                 values.Low.preAdjust = Enumerable.Repeat(105, Config.MaxContamiChannel).ToArray();
                 values.High.preAdjust = Enumerable.Repeat(1500, Config.MaxContamiChannel).ToArray();
-                typeof(BRIVETEC.OpticalWindowAdjuster).GetField("resultValue", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(adjuster, values);
-                typeof(BRIVETEC.OpticalWindowAdjuster).GetField("lowAdjust", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(adjuster, Enumerable.Range(1, Config.MaxContamiChannel).Select(ch => new ContamiAdjust(DASelectType.Low, ch)).ToArray());
+                SetField("resultValue", values);
+                SetField("lowAdjust", Enumerable.Range(1, Config.MaxContamiChannel).Select(ch => new ContamiAdjust(DASelectType.Low, ch)).ToArray());
 
                 Assert.True((bool)Call("AdjustMain"));
                 Assert.True((bool)Call("WriteContamiTable"));
