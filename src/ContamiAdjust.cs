@@ -19,7 +19,7 @@ namespace BRIVETEC
         /// The newer search holds one entry per channel, numbered 1 to 8, and skips a channel once
         /// it is in the list.
         /// </summary>
-        public List<ContamiCalculatedValue> NewClacResult = new List<ContamiCalculatedValue>();
+        public List<ContamiCalculatedValue> NewCalcResult = new List<ContamiCalculatedValue>();
 
         //計算開始後の最初のDA値を返す
         private readonly Func<int> InitializeDAValue;
@@ -306,14 +306,14 @@ namespace BRIVETEC
                     return;
                 }
 
-                //各チャンネルに対する終了条件を確認してClacResultに入れていく
+                //各チャンネルに対する終了条件を確認してNewCalcResultに入れていく
                 for(int i = 0; i < Config.MaxContamiChannel; i++)
                 {
                     Dictionary<int, AverageValue> selectValues = new Dictionary<int, AverageValue>();
 
                     // Channels are stored numbered from 1 but indexed from 0 in values. Each
                     // channel is recorded only the first time it meets the condition.
-                    if ((NewClacResult.FindIndex(x => x.channel == i+1) < 0)
+                    if ((NewCalcResult.FindIndex(x => x.channel == i+1) < 0)
                          && MyType == DASelectType.Low
                           && IsSatisfiedCondition(values[i].Average))
                     {
@@ -327,7 +327,7 @@ namespace BRIVETEC
                             selectValues = preAVG;
                         }
 
-                        NewClacResult.Add(new ContamiCalculatedValue()
+                        NewCalcResult.Add(new ContamiCalculatedValue()
                         {
                             channel = i + 1,
                             type = MyType,
@@ -341,7 +341,7 @@ namespace BRIVETEC
                 }
 
                 //全チャンネル完了したらループを抜ける
-                if (NewClacResult.Count == Config.MaxContamiChannel)
+                if (NewCalcResult.Count == Config.MaxContamiChannel)
                 {
                     break;
                 }
@@ -363,7 +363,7 @@ namespace BRIVETEC
 
             #region 例外条件
             // 仕様範囲内にDA値を決定できなかった場合
-            if (NewClacResult.Count < Config.MaxContamiChannel)
+            if (NewCalcResult.Count < Config.MaxContamiChannel)
             {
                 // A channel that never crossed before the DA value passed the target makes the
                 // whole run fail.

@@ -20,7 +20,7 @@ namespace BRIVETEC
         private ContamiCheck[] digitalBCheck = new ContamiCheck[Config.MaxContamiChannel];
         private System.Threading.Tasks.Task adjustTask;
         private DateTime adjustStartTime;
-        private int _sensorChanel;
+        private int _sensorChannel;
         private int _sensorDAValue;
         private CircuitBoardCheck circuitBoardCheck;
 
@@ -792,7 +792,7 @@ namespace BRIVETEC
             {
 
                 // A channel missing from the results yields the default value of the result type.
-                lowAdjust[i].CalcResult = adjust.NewClacResult.FirstOrDefault(x => x.channel == (i + 1));
+                lowAdjust[i].CalcResult = adjust.NewCalcResult.FirstOrDefault(x => x.channel == (i + 1));
                 if (lowAdjust[i].IsErrorOccured)
                 {
                     OutputLogs(NoticeLevel.Error, new ShowMessages(lowAdjust[i].ErrorDetailMessage.Simple, "（Low側channel" + (i + 1).ToString() + "）" + lowAdjust[i].ErrorDetailMessage.Detail));
@@ -1148,8 +1148,8 @@ namespace BRIVETEC
             }
 
             //「#CW1130=0」安全機能ユーザ設定値Reserved5/アプリ動作設定2/コンタミDA値設定
-            Command.SharpCW deciedDigitalValueExecutionResult = Command.SharpCW.Send(Command.SharpCWParams.DAValueSet, Config.ContamiCheckParamsResetValue);
-            if (deciedDigitalValueExecutionResult.CommunicationStatus != Command.CommunicationStatus.OK)
+            Command.SharpCW decidedDigitalValueExecutionResult = Command.SharpCW.Send(Command.SharpCWParams.DAValueSet, Config.ContamiCheckParamsResetValue);
+            if (decidedDigitalValueExecutionResult.CommunicationStatus != Command.CommunicationStatus.OK)
             {
                 OutputLogs(NoticeLevel.Error, new ShowMessages("Failed to reset sensor parameter.", "#CWコマンドエラー：Reserved5パラメータの再設定(0)に失敗しました"));
             }
@@ -1335,7 +1335,7 @@ namespace BRIVETEC
             // afterwards.
             if (int.TryParse(serialResult.ParameterValue, System.Globalization.NumberStyles.HexNumber, null, out int intValue))
             {
-                _sensorChanel = intValue;
+                _sensorChannel = intValue;
             }
             else
             {
@@ -1371,11 +1371,11 @@ namespace BRIVETEC
 
             //値もとに戻す
             //チャンネル回復
-            Command.SharpCW resetChannelResult = Command.SharpCW.Send(Command.SharpCWParams.ContamiChannelSet, _sensorChanel);
+            Command.SharpCW resetChannelResult = Command.SharpCW.Send(Command.SharpCWParams.ContamiChannelSet, _sensorChannel);
 
             if (resetChannelResult.CommunicationStatus != Command.CommunicationStatus.OK)
             {
-                OutputLogs(NoticeLevel.Error, new ShowMessages("Failed to  sensor parameter.", "#CWコマンドエラー：Reserved4パラメータの設定" + _sensorChanel + ")に失敗しました"));
+                OutputLogs(NoticeLevel.Error, new ShowMessages("Failed to  sensor parameter.", "#CWコマンドエラー：Reserved4パラメータの設定" + _sensorChannel + ")に失敗しました"));
             }
             //値回復
             Command.SharpCW resetValueResult = Command.SharpCW.Send(Command.SharpCWParams.DAValueSet, _sensorDAValue);

@@ -32,7 +32,7 @@ namespace BRIVETEC.Command
         protected abstract string CmdLength { get; set; }
         protected abstract int CRCIndex { get; set; }
         protected abstract int StatusIndex { get; set; }
-        protected abstract bool HasDataFiled { get; set; }
+        protected abstract bool HasDataField { get; set; }
         protected abstract int DataIndex { get; set; }
         protected abstract int DataLength { get; set; }
         protected abstract bool NeedToReshapeData { get; set; }

@@ -38,7 +38,7 @@ namespace BRIVETEC.Command
 
         protected abstract int ReceiveCRCReverseIndexOffset { get; set; }
         protected abstract int ReceiveStatusIndex { get; set; }
-        protected abstract bool HasDataFiled { get; set; }
+        protected abstract bool HasDataField { get; set; }
         protected abstract int ReceiveDataIndex { get; set; }
         protected abstract int LengthExceptDataField { get; set; }
         protected abstract bool NeedToReshapeData { get; set; }
@@ -78,7 +78,7 @@ namespace BRIVETEC.Command
                 {
                     // Data is reshaped only when the command has a data field and asks for it.
                     // Otherwise a valid reply is OK as it stands.
-                    if (HasDataFiled && NeedToReshapeData)
+                    if (HasDataField && NeedToReshapeData)
                     {
                         if (ReshapeData(receivedValue))
                         {

@@ -127,7 +127,7 @@ namespace BRIVETEC.Command
         protected override int StatusIndex { get; set; }
         protected override int DataIndex { get; set; }
         protected override int DataLength { get; set; }
-        protected override bool HasDataFiled { get; set; }
+        protected override bool HasDataField { get; set; }
         protected override bool NeedToReshapeData { get; set; }
         protected override bool NeedToWaitInterval { get; set; }
 
@@ -203,7 +203,7 @@ namespace BRIVETEC.Command
             StatusIndex = 9;
             DataIndex = 11;
             DataLength = 8687;
-            HasDataFiled = true;
+            HasDataField = true;
             NeedToReshapeData = true;
             NeedToWaitInterval = false;
         }
@@ -283,7 +283,7 @@ namespace BRIVETEC.Command
         protected override int StatusIndex { get; set; }
         protected override int DataIndex { get; set; }
         protected override int DataLength { get; set; }
-        protected override bool HasDataFiled { get; set; }
+        protected override bool HasDataField { get; set; }
         protected override bool NeedToReshapeData { get; set; }
 
         protected override bool NeedToWaitInterval { get; set; }
@@ -310,7 +310,7 @@ namespace BRIVETEC.Command
             StatusIndex = 9;
             DataIndex = 7;
             DataLength = 0;
-            HasDataFiled = false;
+            HasDataField = false;
             NeedToReshapeData = false;
             // The interval wait runs after this command whatever its outcome.
             NeedToWaitInterval = true;
@@ -338,7 +338,7 @@ namespace BRIVETEC.Command
         protected override int StatusIndex { get; set; }
         protected override int DataIndex { get; set; }
         protected override int DataLength { get; set; }
-        protected override bool HasDataFiled { get; set; }
+        protected override bool HasDataField { get; set; }
         protected override bool NeedToReshapeData { get; set; }
 
         protected override bool NeedToWaitInterval { get; set; }
@@ -392,7 +392,7 @@ namespace BRIVETEC.Command
             StatusIndex = 9;
             DataIndex = 11;
             DataLength = 4096;
-            HasDataFiled = true;
+            HasDataField = true;
             NeedToReshapeData = false;
             NeedToWaitInterval = false;
         }
@@ -419,7 +419,7 @@ namespace BRIVETEC.Command
         protected override int StatusIndex { get; set; }
         protected override int DataIndex { get; set; }
         protected override int DataLength { get; set; }
-        protected override bool HasDataFiled { get; set; }
+        protected override bool HasDataField { get; set; }
         protected override bool NeedToReshapeData { get; set; }
         protected override bool NeedToWaitInterval { get; set; }
 
@@ -479,7 +479,7 @@ namespace BRIVETEC.Command
             StatusIndex = 4105;
             DataIndex = 9;
             DataLength = 4096;
-            HasDataFiled = true;
+            HasDataField = true;
             NeedToReshapeData = false;
             NeedToWaitInterval = false;
         }
@@ -507,7 +507,7 @@ namespace BRIVETEC.Command
         protected override int StatusIndex { get; set; }
         protected override int DataIndex { get; set; }
         protected override int DataLength { get; set; }
-        protected override bool HasDataFiled { get; set; }
+        protected override bool HasDataField { get; set; }
         protected override bool NeedToReshapeData { get; set; }
         protected override bool NeedToWaitInterval { get; set; }
 
@@ -532,7 +532,7 @@ namespace BRIVETEC.Command
             DataIndex = 7;
             // Two-character reply data at index 7, with the CRC at 11. Nothing is parsed from it.
             DataLength = 2;
-            HasDataFiled = true;
+            HasDataField = true;
             NeedToReshapeData = false;
             NeedToWaitInterval = false;
         }
@@ -558,7 +558,7 @@ namespace BRIVETEC.Command
         protected override int StatusIndex { get; set; }
         protected override int DataIndex { get; set; }
         protected override int DataLength { get; set; }
-        protected override bool HasDataFiled { get; set; }
+        protected override bool HasDataField { get; set; }
         protected override bool NeedToReshapeData { get; set; }
         protected override bool NeedToWaitInterval { get; set; }
 
@@ -609,7 +609,7 @@ namespace BRIVETEC.Command
             StatusIndex = 9;
             DataIndex = 7;
             DataLength = 2;
-            HasDataFiled = true;
+            HasDataField = true;
             NeedToReshapeData = false;
             NeedToWaitInterval = false;
         }
@@ -635,7 +635,7 @@ namespace BRIVETEC.Command
         protected override int StatusIndex { get; set; }
         protected override int DataIndex { get; set; }
         protected override int DataLength { get; set; }
-        protected override bool HasDataFiled { get; set; }
+        protected override bool HasDataField { get; set; }
         protected override bool NeedToReshapeData { get; set; }
         protected override bool NeedToWaitInterval { get; set; }
 
@@ -659,7 +659,7 @@ namespace BRIVETEC.Command
             StatusIndex = 9;
             DataIndex = 7;
             DataLength = 2;
-            HasDataFiled = true;
+            HasDataField = true;
             NeedToReshapeData = false;
             // FS waits Config.CommunicationInterval after the exchange, like CC.
             NeedToWaitInterval = true;
@@ -694,7 +694,7 @@ namespace BRIVETEC.Command
 
         protected override int ReceiveCRCReverseIndexOffset { get; set; }
         protected override int ReceiveStatusIndex { get; set; }
-        protected override bool HasDataFiled { get; set; }
+        protected override bool HasDataField { get; set; }
         protected override int ReceiveDataIndex { get; set; }
         protected override int LengthExceptDataField { get; set; }
         protected override bool NeedToReshapeData { get; set; }
@@ -759,7 +759,7 @@ namespace BRIVETEC.Command
             // 15..18.
             ReceiveCRCReverseIndexOffset = 5;
             ReceiveStatusIndex = 3;
-            HasDataFiled = true;
+            HasDataField = true;
             ReceiveDataIndex = 6;
             LengthExceptDataField = 11;
             NeedToReshapeData = true;

@@ -15,7 +15,7 @@ namespace BRIVETEC.Command
         protected override int StatusIndex { get; set; }
         protected override int DataIndex { get; set; }
         protected override int DataLength { get; set; }
-        protected override bool HasDataFiled { get; set; }
+        protected override bool HasDataField { get; set; }
         protected override bool NeedToReshapeData { get; set; }
         protected override bool NeedToWaitInterval { get; set; }
 
@@ -100,7 +100,7 @@ namespace BRIVETEC.Command
             this.StatusIndex = 9;
             this.DataIndex = 11;
             this.DataLength = 4363;
-            this.HasDataFiled = true;
+            this.HasDataField = true;
             this.NeedToReshapeData = true;
             this.NeedToWaitInterval = false;
         }

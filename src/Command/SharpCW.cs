@@ -10,7 +10,7 @@ namespace BRIVETEC.Command
     public override string Cmd { get; protected set; }
     protected override int ReceiveCRCReverseIndexOffset { get; set; }
     protected override int ReceiveStatusIndex { get; set; }
-    protected override bool HasDataFiled { get; set; }
+    protected override bool HasDataField { get; set; }
     protected override int ReceiveDataIndex { get; set; }
     protected override int LengthExceptDataField { get; set; }
     protected override bool NeedToReshapeData { get; set; }
@@ -70,7 +70,7 @@ namespace BRIVETEC.Command
       Cmd = "#CW";
       ReceiveCRCReverseIndexOffset = 5;
       ReceiveStatusIndex = 3;
-      HasDataFiled = false;
+      HasDataField = false;
       ReceiveDataIndex = 6;
       LengthExceptDataField = 10;
       NeedToReshapeData = false;

@@ -10,7 +10,7 @@ namespace BRIVETEC.Command
     public override string Cmd { get; protected set; }
     protected override int ReceiveCRCReverseIndexOffset { get; set; }
     protected override int ReceiveStatusIndex { get; set; }
-    protected override bool HasDataFiled { get; set; }
+    protected override bool HasDataField { get; set; }
     protected override int ReceiveDataIndex { get; set; }
     protected override int LengthExceptDataField { get; set; }
     protected override bool NeedToReshapeData { get; set; }
@@ -41,7 +41,7 @@ namespace BRIVETEC.Command
       this.Cmd = "#GT";
       this.ReceiveCRCReverseIndexOffset = 5;
       this.ReceiveStatusIndex = 3;
-      this.HasDataFiled = true;
+      this.HasDataField = true;
       this.ReceiveDataIndex = 26;
       this.LengthExceptDataField = 31;
       this.NeedToReshapeData = true;

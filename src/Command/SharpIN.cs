@@ -28,7 +28,7 @@ namespace BRIVETEC.Command
     public override string Cmd { get; protected set; }
     protected override int ReceiveCRCReverseIndexOffset { get; set; }
     protected override int ReceiveStatusIndex { get; set; }
-    protected override bool HasDataFiled { get; set; }
+    protected override bool HasDataField { get; set; }
     protected override int ReceiveDataIndex { get; set; }
     protected override int LengthExceptDataField { get; set; }
     protected override bool NeedToReshapeData { get; set; }
@@ -55,7 +55,7 @@ namespace BRIVETEC.Command
       Cmd = "#IN";
       ReceiveCRCReverseIndexOffset = 5;
       ReceiveStatusIndex = 3;
-      HasDataFiled = true;
+      HasDataField = true;
       ReceiveDataIndex = 6;
       LengthExceptDataField = 11;
       NeedToReshapeData = true;

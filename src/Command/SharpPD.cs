@@ -8,7 +8,7 @@ namespace BRIVETEC.Command
     public override string Cmd { get; protected set; }
     protected override int ReceiveCRCReverseIndexOffset { get; set; }
     protected override int ReceiveStatusIndex { get; set; }
-    protected override bool HasDataFiled { get; set; }
+    protected override bool HasDataField { get; set; }
     protected override int ReceiveDataIndex { get; set; }
     protected override int LengthExceptDataField { get; set; }
     protected override bool NeedToReshapeData { get; set; }
@@ -31,7 +31,7 @@ namespace BRIVETEC.Command
       this.Cmd = "#PD";
       this.ReceiveCRCReverseIndexOffset = 5;
       this.ReceiveStatusIndex = 3;
-      this.HasDataFiled = false;
+      this.HasDataField = false;
       this.ReceiveDataIndex = 0;
       this.LengthExceptDataField = 10;
       this.NeedToReshapeData = false;

@@ -52,7 +52,7 @@ namespace OpticalWindowAdjuster.Tests
 
             var adjust = new ContamiAdjust(DASelectType.Low, 0);
             adjust.StartCalculation();
-            Assert.Empty(adjust.NewClacResult);
+            Assert.Empty(adjust.NewCalcResult);
         }
 
         [Fact]
@@ -64,7 +64,7 @@ namespace OpticalWindowAdjuster.Tests
             adjust.StartCalculation();
 
             Assert.False(adjust.IsErrorOccured);
-            Assert.Equal(new[] { 700, 690, 680, 670, 660, 650, 640, 630 }, adjust.NewClacResult.OrderBy(r => r.channel).Select(r => r.daValue));
+            Assert.Equal(new[] { 700, 690, 680, 670, 660, 650, 640, 630 }, adjust.NewCalcResult.OrderBy(r => r.channel).Select(r => r.daValue));
         }
 
         [Fact]
@@ -80,7 +80,7 @@ namespace OpticalWindowAdjuster.Tests
                 adjust.StartCalculation();
 
                 Assert.False(adjust.IsErrorOccured);
-                Assert.Equal(new[] { 450, 450, 450, 460, 450, 450, 450, 450 }, adjust.NewClacResult.OrderBy(r => r.channel).Select(r => r.daValue));
+                Assert.Equal(new[] { 450, 450, 450, 460, 450, 450, 450, 450 }, adjust.NewCalcResult.OrderBy(r => r.channel).Select(r => r.daValue));
             }
             finally
             {
