@@ -77,11 +77,11 @@ namespace BRIVETEC
             }
 
             //#INコマンド送信
-            BRIVETEC.Command.SharpIN spin = BRIVETEC.Command.SharpIN.Send();
+            BRIVETEC.Command.SharpIN connectionCheckResult = BRIVETEC.Command.SharpIN.Send();
 
             // Both a null reply and a non-OK status count as a failed connection and close the
             // port.
-            if (spin == null || spin.CommunicationStatus != BRIVETEC.Command.CommunicationStatus.OK)
+            if (connectionCheckResult == null || connectionCheckResult.CommunicationStatus != BRIVETEC.Command.CommunicationStatus.OK)
             {
                 // 接続失敗の場合はセンサと切断する
                 Disconnect();
@@ -93,7 +93,7 @@ namespace BRIVETEC
             else
             {
                 // 接続成功の場合はそれぞれの情報を格納する
-                VersionConfig.Instance.FPGAVersion = spin.ReceivedParams[Command.CommandConfig.FPGAParamName].Value;
+                VersionConfig.Instance.FPGAVersion = connectionCheckResult.ReceivedParams[Command.CommandConfig.FPGAParamName].Value;
 
                 // システム状態を遷移する
                 SetSystemState(ApplicationState.Connected);

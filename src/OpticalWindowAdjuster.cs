@@ -973,7 +973,7 @@ namespace BRIVETEC
 
 
             //値おかしければエラー
-            Func<int, bool> isIllegal =
+            Func<int, bool> isLegal =
                 (value) =>
                 {
                     if ((value < Config.MinContamiDAValue) || (value > Config.MaxContamiDAValue)) return false;
@@ -981,7 +981,7 @@ namespace BRIVETEC
                 };
             for (int i = 0; i < Config.MaxContamiChannel; i++)
             {
-                if (!isIllegal(digitalAValues[i]) || !isIllegal(digitalBValues[i]))
+                if (!isLegal(digitalAValues[i]) || !isLegal(digitalBValues[i]))
                 {
                     OutputLogs(NoticeLevel.Error, new ShowMessages("Adjust parameters are illegal.", "コンタミテーブルの読み込み値が異常です（channel:" + (i + 1) + " Low=" + digitalAValues[i] + " High=" + digitalBValues[i] + "）"));
                     return false;
@@ -1324,32 +1324,32 @@ namespace BRIVETEC
             OutputLogs(NoticeLevel.Info, new ShowMessages("Starting the Contami.", "コンタミ受光素子の判定を開始します"));
             circuitBoardCheck = new CircuitBoardCheck();
             //現在のチャンネルと値の取得
-            Command.SharpCR serialResult = Command.SharpCR.Send(Command.SharpCRParams.ContamiChannel);
+            Command.SharpCR channelResult = Command.SharpCR.Send(Command.SharpCRParams.ContamiChannel);
 
-            if (serialResult.CommunicationStatus != Command.CommunicationStatus.OK)
+            if (channelResult.CommunicationStatus != Command.CommunicationStatus.OK)
             {
                 OutputLogs(NoticeLevel.Error, new ShowMessages("Failed to obtain sensor parameter.", "#CRコマンドエラー：Reserved4パラメータの読み出しに失敗しました"));
                 return false;
             }
             // The channel and DA value are saved before the check so they can be written back
             // afterwards.
-            if (int.TryParse(serialResult.ParameterValue, System.Globalization.NumberStyles.HexNumber, null, out int intValue))
+            if (int.TryParse(channelResult.ParameterValue, System.Globalization.NumberStyles.HexNumber, null, out int channel))
             {
-                _sensorChannel = intValue;
+                _sensorChannel = channel;
             }
             else
             {
                 return false;
             }
-            Command.SharpCR serialResult2 = Command.SharpCR.Send(Command.SharpCRParams.DAValue);
-            if (serialResult2.CommunicationStatus != Command.CommunicationStatus.OK)
+            Command.SharpCR daValueResult = Command.SharpCR.Send(Command.SharpCRParams.DAValue);
+            if (daValueResult.CommunicationStatus != Command.CommunicationStatus.OK)
             {
                 OutputLogs(NoticeLevel.Error, new ShowMessages("Failed to obtain sensor parameter.", "#CRコマンドエラー：Reserved5パラメータの読み出しに失敗しました"));
                 return false;
             }
-            if (int.TryParse(serialResult2.ParameterValue, System.Globalization.NumberStyles.HexNumber, null, out int intValue2))
+            if (int.TryParse(daValueResult.ParameterValue, System.Globalization.NumberStyles.HexNumber, null, out int daValue))
             {
-                _sensorDAValue = intValue2;
+                _sensorDAValue = daValue;
             }
             else
             {

@@ -66,11 +66,11 @@ namespace BRIVETEC.Command
       }
       else
       {
-        int byteNum = receiveData.Length / 8;
-        this.RangeValue = new int[byteNum];
-        this.IntensityValue = new int[byteNum];
+        int stepCount = receiveData.Length / 8;
+        this.RangeValue = new int[stepCount];
+        this.IntensityValue = new int[stepCount];
 
-        for (int j = 0; j < byteNum; j++)
+        for (int j = 0; j < stepCount; j++)
         {
           string data = receiveData.Substring(j * 8, 8);
           int tempVal;
