@@ -89,8 +89,8 @@ namespace BRIVETEC.Command
         public static readonly int SafetyCRContamiValueLength = 4;
 
         /// <summary>
-        /// Character length of the table data a CW frame carries. SafetyCW.InitializeParams uses
-        /// the same count, 4096.
+        /// Character length of the table data a CW frame carries. SafetyCW.InitializeParams takes
+        /// its DataLength from it.
         /// </summary>
         public static readonly int SafetyCWCorrectionDataLength = 4096;
 
@@ -478,7 +478,7 @@ namespace BRIVETEC.Command
             // The CRC follows at 4107.
             StatusIndex = 4105;
             DataIndex = 9;
-            DataLength = 4096;
+            DataLength = CommandConfig.SafetyCWCorrectionDataLength;
             HasDataField = true;
             NeedToReshapeData = false;
             NeedToWaitInterval = false;
