@@ -17,8 +17,8 @@ namespace BRIVETEC
         private readonly System.Func<int, bool> IsValidValue;   // AD値を判定するメソッド
 
         /// <summary>
-        /// Stays null when the check errors out, is cancelled or is terminated; callers must test
-        /// for null before reading it.
+        /// Stays at its default, with channel 0, when the check errors out, is cancelled or is
+        /// terminated.
         /// </summary>
         public ContamiCheckResult CheckResult { get; private set; }     // コンタミチェック結果
 

@@ -13,7 +13,7 @@ namespace BRIVETEC
         static void Main()
         {
             CustomerForm form = new CustomerForm();
-            OpticalWindowAdjuster adjuster = new OpticalWindowAdjuster(form);
+            new OpticalWindowAdjuster(form);
             Application.Run(form);
         }
     }

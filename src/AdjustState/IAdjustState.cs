@@ -24,7 +24,8 @@ namespace BRIVETEC.AdjustState
     }
 
     /// <summary>
-    /// 回路基板チェック状態インターフェース
+    /// One adjustment step: Exec does the work, Transmit picks the next state, FinalizeExec reports
+    /// the end.
     /// </summary>
     interface IAdjustState
     {

@@ -66,9 +66,7 @@ namespace BRIVETEC.Command
         /// </summary>
         protected override bool ReshapeData(string receiveData)
         {
-            bool ret = true;
-
-            return ret;
+            return true;
         }
     }
 }
